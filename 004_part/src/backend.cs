@@ -1,0 +1,18 @@
+using System.Net.Sockets;
+using System.Data;
+
+using parseEPG;
+using SVDRPClient;
+
+namespace VDRGUI
+{
+	class backend
+	{
+		public static bool verbose = false;
+		public static int port = 100;
+		public static string docRoot = @".";
+		public static ParserAndData epgDaten=null;
+		public static bool quit = false;
+		public static DataTable Aufzeichungen = new DataTable();
+	}
+}
