@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Data;
-using parseEPG;
 
 namespace VDRGUI
 {  
@@ -32,7 +31,7 @@ namespace VDRGUI
 								case 'C':
 								myChannelrow = geparsteDaten.channel.NewchannelRow();
 								sZeile_epg_data=sZeile_epg_data.Remove(0,2);
-								string[] sPar_casted=sZeile_epg_data.Split(' ');		
+								string[] sPar_casted=sZeile_epg_data.Split(' ', 2);		
 								myChannelrow.channel_string=sPar_casted[0];
 								myChannelrow.channel_name=sPar_casted[1];
 								geparsteDaten.channel.AddchannelRow(myChannelrow);
@@ -48,7 +47,7 @@ namespace VDRGUI
 								myEpgRow.channel_string=myChannelrow.channel_string;								
 								myEpgRow.event_string=sZeile_epg_data;
 								string[] sPar_event=sZeile_epg_data.Split(' ');	
-								myEpgRow.event_start=Convert.ToInt64(sPar_event[1]);
+								myEpgRow.event_start=new DateTime(1970, 1, 1).AddSeconds(Convert.ToInt64(sPar_event[1]));
 								myEpgRow.event_duration=Convert.ToInt64(sPar_event[2]);
 								myEpgRow.event_title="n/a";
 								break;
@@ -100,7 +99,7 @@ namespace VDRGUI
 			foreach (DataRow cRow in geparsteDaten.channel.Rows)
 				{
 				Console.WriteLine(cRow["channel_name"].ToString());			
-				foreach (DataRow rEpg in cRow.GetChildRows("channelepgDataRelation"))
+				foreach (DataRow rEpg in cRow.GetChildRows("channelepgData"))
 					Console.Write("\t\t" + rEpg["event_title"].ToString());
 			}
 		}

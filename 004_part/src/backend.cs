@@ -1,8 +1,6 @@
 using System.Net.Sockets;
 using System.Data;
 
-using parseEPG;
-using SVDRPClient;
 
 namespace VDRGUI
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Net.Sockets;
 
-using parseEPG;
-using SVDRPClient;
 
 
 namespace VDRGUI

@@ -59,7 +59,7 @@ namespace VDRGUI
 					case 'C':
 						sendertab_line = geparsteDaten.channel.NewchannelRow(); //new Line in Sendertabelle
 						s_line = s_line.Remove(0, 2);
-						string[] channelparts = s_line.Split(' ');
+						string[] channelparts = s_line.Split(' ', 2);
 						sendertab_line.channel_string = channelparts[0];
 						sendertab_line.channel_name = channelparts[1];
 						geparsteDaten.channel.AddchannelRow(sendertab_line);
