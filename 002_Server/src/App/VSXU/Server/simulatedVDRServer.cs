@@ -84,6 +84,11 @@ class simulatedVDRServer {
                         stream.Write(System.Text.Encoding.ASCII.GetBytes(response), 0, response.Length);
                     }
 
+                    if (sb.ToString().ToUpper().StartsWith("LSTT")) {
+                        response = ReadResponseFile("LSTT.response");
+                        stream.Write(System.Text.Encoding.ASCII.GetBytes(response), 0, response.Length);
+                    }
+
                     if (sb.ToString().ToUpper().StartsWith("STAT DISK")) {
                         response = ReadResponseFile("STAT DISK.response");
                         stream.Write(System.Text.Encoding.ASCII.GetBytes(response), 0, response.Length);
