@@ -45,7 +45,8 @@ namespace VDRGUI
 		[STAThread]
 		static void Main(string[] args)
 		{	
-			check_parameters (args);
+			if (check_parameters (args) != 0)
+				return;
 			
 			backend.epgDaten = new ParserAndData(@"c:\epg3.data");
 			backend.epgDaten.parse_EPG();
@@ -60,6 +61,8 @@ namespace VDRGUI
 			
 			res = client.QUIT ();
 			Console.WriteLine(res);
+			
+			backend.serve ();
 		}
 	}
 }
