@@ -48,10 +48,11 @@ namespace VDRGUI
 
 				string pfad = anfrage.Split (' ')[1];
 				string antwort = anwendung.process_request (pfad);
-				string datei = Path.Combine (docRoot, pfad.TrimStart ('/'));
+				string wurzel = Path.GetFullPath (docRoot + Path.DirectorySeparatorChar);
+				string datei = Path.GetFullPath (Path.Combine (wurzel, pfad.TrimStart ('/')));
 				if (antwort != "")
 					senden (stream, "200 OK", "Content-Type: text/html; charset=utf-8\r\n", Encoding.UTF8.GetBytes (antwort));
-				else if (File.Exists (datei))
+				else if (datei.StartsWith (wurzel, StringComparison.Ordinal) && File.Exists (datei))
 					senden (stream, "200 OK", "", File.ReadAllBytes (datei));
 				else
 					senden (stream, "404 Not Found", "", Encoding.ASCII.GetBytes ("404 Not Found"));

@@ -17,13 +17,14 @@ namespace VDRGUI.Tests
 		{
 			string ordner = Directory.CreateTempSubdirectory().FullName;
 			File.WriteAllText(Path.Combine(ordner, @"c:\epg3.data"), ParserAndDataTests.EPG);
-			File.WriteAllText(Path.Combine(ordner, "index.html"), "<h1>VDRGUI</h1>");
+			string docroot = Directory.CreateDirectory(Path.Combine(ordner, "www")).FullName;
+			File.WriteAllText(Path.Combine(docroot, "index.html"), "<h1>VDRGUI</h1>");
 			TcpListener frei = new TcpListener(IPAddress.Loopback, 0);
 			frei.Start();
 			int port = ((IPEndPoint)frei.LocalEndpoint).Port;
 			frei.Stop();
 
-			Process httpd = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "VDRGUI.dll"), "-port", port.ToString(), "-docroot", ordner }) { WorkingDirectory = ordner, RedirectStandardOutput = true });
+			Process httpd = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "VDRGUI.dll"), "-port", port.ToString(), "-docroot", docroot }) { WorkingDirectory = ordner, RedirectStandardOutput = true });
 			try
 			{
 				HttpClient http = new HttpClient { BaseAddress = new Uri("http://localhost:" + port) };
@@ -39,6 +40,11 @@ namespace VDRGUI.Tests
 					Assert.Contains(text, html);
 				Assert.Equal("<h1>VDRGUI</h1>", await http.GetStringAsync("/index.html"));
 				Assert.Equal(HttpStatusCode.NotFound, (await http.GetAsync("/nothing")).StatusCode);
+				using (TcpClient roh = new TcpClient("localhost", port))
+				{
+					roh.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("GET /../c:\\epg3.data HTTP/1.0\r\n\r\n"));
+					Assert.StartsWith("HTTP/1.0 404", new StreamReader(roh.GetStream()).ReadToEnd());
+				}
 			}
 			finally
 			{
