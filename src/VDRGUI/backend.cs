@@ -15,7 +15,7 @@ namespace VDRGUI
 		public static string docRoot = @".";
 		public static ParserAndData epgDaten=null;
 		public static bool quit = false;
-		public static DataTable Aufzeichungen = new DataTable();
+		public static DataTable Aufzeichnungen = new DataTable();
 		static WebApplication anwendung;
 
 		//HTTP-Anfragen auf port bedienen, bis quit gesetzt ist

@@ -31,9 +31,9 @@ namespace VDRGUI
 								case 'C':
 								myChannelrow = geparsteDaten.channel.NewchannelRow();
 								sZeile_epg_data=sZeile_epg_data.Remove(0,2);
-								string[] sPar_casted=sZeile_epg_data.Split(' ', 2);		
-								myChannelrow.channel_string=sPar_casted[0];
-								myChannelrow.channel_name=sPar_casted[1];
+								string[] sPar_channel=sZeile_epg_data.Split(' ', 2);		
+								myChannelrow.channel_string=sPar_channel[0];
+								myChannelrow.channel_name=sPar_channel[1];
 								geparsteDaten.channel.AddchannelRow(myChannelrow);
 								break;
 								
