@@ -19,15 +19,13 @@ namespace VDRGUI
 		//---private Methoden------------------------------------------
 		private DateTime UnixTimeStamp2DateTime(double unixtimestamp)
 		{
-			DateTime tempdatetime = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(unixtimestamp);
-			return tempdatetime;
+			return new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(unixtimestamp);
 		}
 
 		private double DateTime2UnixTimeStamp(DateTime temp_datetime)
 		{
 			TimeSpan timespan= temp_datetime.ToUniversalTime() - new DateTime(1970, 1, 1);
-			double unixTimeStamp = timespan.TotalSeconds;
-			return unixTimeStamp;
+			return timespan.TotalSeconds;
 		}
 
 
@@ -51,8 +49,7 @@ namespace VDRGUI
 				EPGData.epgDataRow epgtab_line = null;
 				while (epg_data.Peek() >= 0)
 				{
-					string s_line = null;
-					s_line = epg_data.ReadLine();
+					string s_line = epg_data.ReadLine();
 					//new Element in EPG
 					switch (s_line[0])
 					{
@@ -113,9 +110,8 @@ namespace VDRGUI
 				EPGData.recordingsRow  geparste_Aufnahme = null;
 				while (lstrReader.Peek() >= 0)
 				{
-					string s_line = null;
 					geparste_Aufnahme = geparsteDaten.recordings.NewrecordingsRow();
-					s_line = lstrReader.ReadLine();
+					string s_line = lstrReader.ReadLine();
 					if (s_line.Length > 10)
 					{
 						s_line = s_line.Remove(0, 4);
@@ -155,8 +151,7 @@ namespace VDRGUI
 				Console.WriteLine("Sender: " + dr_sender["channel_name"].ToString());
 				foreach (DataRow dr_sendung in dr_sender.GetChildRows("channelepgData"))
 				{
-					DateTime dt_temp = (DateTime)dr_sendung["event_start"];
-					Console.WriteLine("\t" + dt_temp.ToString());
+					Console.WriteLine("\t" + dr_sendung["event_start"].ToString());
 					Console.WriteLine("\t\t" + dr_sendung["event_title"].ToString());
 				}
 			}

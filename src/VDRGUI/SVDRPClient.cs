@@ -14,10 +14,8 @@ namespace VDRGUI{
         private NetworkStream DataStream;
         private StreamReader DataStreamReader;
 
-        private string oData;
         private int VDR_Server_Port;
         private string VDR_Server;
-        private Byte[] szData;
 
         private System.InvalidOperationException last_errormessage;
 
@@ -90,9 +88,7 @@ namespace VDRGUI{
         private void kommando_schicken(string kommando){
 
             
-            oData = kommando + CRLF;
-
-            szData = System.Text.Encoding.ASCII.GetBytes(oData.ToCharArray());
+            Byte[] szData = System.Text.Encoding.ASCII.GetBytes(kommando + CRLF);
             DataStream.Write(szData, 0, szData.Length);
 
         }
@@ -161,79 +157,55 @@ namespace VDRGUI{
         //LSTT (LiSTTimers) an den VDR-Server schicken: Zeigt Timer an
         public string LSTT(int Nummer){
 
-            string response="";
-
             //Kommando asn Vdr schicken
             kommando_schicken("LSTT " + Nummer.ToString());
             //Antwort einlesen
-            response = read_multi_line_response();
-
-            return response;
+            return read_multi_line_response();
         }
 
         //LSTT An den VDR senden ohne Methodik
         public string LSTT(){
 
-            string response="";
-
             //Kommando asn Vdr schicken
             kommando_schicken("LSTT");
             //Antwort einlesen
-            response = read_multi_line_response();
-
-            return response;
+            return read_multi_line_response();
         }
 
 
         //LSTR übermitteln: Recordings (Aufzeichnungen) anzeigen (LiST Recordings)
         public string LSTR(int Nummer){
 
-            string response="";
-
             //Kommando asn Vdr schicken
             kommando_schicken("LSTR " + Nummer.ToString());
             //Antwort einlesen
-            response = read_multi_line_response();
-
-            return response;
+            return read_multi_line_response();
         }
 
         //LSTR An den VDR senden ohne Methodik
         public string LSTR(){
 
-            string response="";
-
             //Kommando asn Vdr schicken
             kommando_schicken("LSTR");
             //Antwort einlesen
-            response = read_multi_line_response();
-
-            return response;
+            return read_multi_line_response();
         }
 
 
         //STAT disk
         public string[] STAT_DISK(){
 
-            string response="";
-
             //Kommando asn Vdr schicken
             kommando_schicken("STAT disk");
             //Antwort einlesen
-            response = read_single_line_response();
-
-            return response.Split(' ');
+            return read_single_line_response().Split(' ');
         }
 
         //Sitzung beim Server beenden
         public string QUIT(){
 
-            string response="";
-
             kommando_schicken("QUIT");
-            response = read_single_line_response();
-
-            return response;
+            return read_single_line_response();
 
         }
     }

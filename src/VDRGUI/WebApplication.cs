@@ -44,8 +44,7 @@ namespace VDRGUI {
       foreach(DataRow Channel in VDR_Daten.channel.Rows) {        
         answer.Append("Sender: " + WebUtility.HtmlEncode(Channel["channel_name"].ToString()) + "<br>"); 
         foreach(DataRow Event in Channel.GetChildRows("channelepgData")) {
-          DateTime dt = (DateTime)Event["event_start"];
-          answer.Append(dt.ToString() + "<p>");
+          answer.Append(Event["event_start"].ToString() + "<p>");
           answer.Append(WebUtility.HtmlEncode(Event["event_title"].ToString()) + "<p>");
         }
       }

@@ -25,8 +25,7 @@ namespace VDRGUI
 						EPGData.epgDataRow myEpgRow=null;
 						while(itParser.Peek()>=0) {
 							
-							string sZeile_epg_data=null;
-							sZeile_epg_data=itParser.ReadLine();
+							string sZeile_epg_data=itParser.ReadLine();
 							switch (sZeile_epg_data[0]) {
 								case 'C':
 								myChannelrow = geparsteDaten.channel.NewchannelRow();
