@@ -68,9 +68,9 @@ namespace VDRGUI
 						epgtab_line = geparsteDaten.epgData.NewepgDataRow();
 						epgtab_line.channel_string = sendertab_line.channel_string;
 						epgtab_line.event_string = s_line;
-						string[] tempparts = s_line.Split(' ');
-						epgtab_line.event_start = UnixTimeStamp2DateTime(Convert.ToInt64(tempparts[1]));
-						epgtab_line.event_duration = Convert.ToInt64(tempparts[2]);
+						string[] eventparts = s_line.Split(' ');
+						epgtab_line.event_start = UnixTimeStamp2DateTime(Convert.ToInt64(eventparts[1]));
+						epgtab_line.event_duration = Convert.ToInt64(eventparts[2]);
 						epgtab_line.event_title = "n/a";
 						break;
 
